@@ -1,0 +1,373 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Xml.Serialization;
+using System.IO;
+using System.Xml;
+using System.Web.Script.Serialization;
+namespace HelperCommon
+{
+    /// <summary>
+    /// Generic helper that turns a T into XML or JSON text, streams, byte arrays and files, and
+    /// reads it back. XML methods use XmlSerializer on typeof(T), so T needs a public parameterless
+    /// constructor and public members.
+    /// </summary>
+    public class Serializer<T>
+    {
+
+
+        /// <summary>
+        /// Uses the default MaxJsonLength, unlike the file writer, so a large object can fail here
+        /// and still save through SaveToJSonFile.
+        /// </summary>
+        public static string SaveToJson(T input)
+        {
+           
+            JavaScriptSerializer Jss = new JavaScriptSerializer();
+            string Str = Jss.Serialize(input);
+            return Str;
+        }
+        public static void SaveToJSonFile(T objectToSerialize, string fileName)
+        {
+            JavaScriptSerializer Jss = new JavaScriptSerializer();
+            // Raised to int.MaxValue so large object graphs do not hit the serializer's default
+            // length limit.
+            Jss.MaxJsonLength = int.MaxValue;
+            string Str = Jss.Serialize(objectToSerialize);
+            // The false argument overwrites any existing file.
+            using (TextWriter tw = new StreamWriter(fileName, false, System.Text.Encoding.UTF8))
+            {
+                tw.Write(Str);
+            }
+        }
+        public static void SaveToFile(T objectToSerialize, string XMLFileName, bool ComplexObjectUnicodeSupport)
+        {
+            // False writes through a StreamWriter with its default UTF-8 encoding and overwrites
+            // the file. True goes through SaveComplexObjectToFile, which appends instead.
+            if (!ComplexObjectUnicodeSupport)
+            {
+                XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+                TextWriter myWriter = new StreamWriter(XMLFileName);
+                myXmlCulture.Serialize(myWriter, objectToSerialize);
+                myWriter.Close();
+            }
+            else
+            {
+                SaveComplexObjectToFile(objectToSerialize, XMLFileName);
+            }
+
+        }
+
+        /// <summary>
+        /// Serializes to UTF-8 bytes in memory, then appends the XML as one line to the file.
+        /// Repeated calls leave several XML documents in one file, and ReadFromFile cannot parse
+        /// such a file. A null or empty path serializes but writes nothing.
+        /// </summary>
+        public static void SaveComplexObjectToFile(T objectToSerialize, string path)
+        {
+            string result = null;
+            MemoryStream ms = new MemoryStream();
+
+            XmlSerializer xmserializer = new XmlSerializer(typeof(T));
+            XmlTextWriter xmlWriter = new XmlTextWriter(ms, Encoding.UTF8);
+            xmserializer.Serialize(xmlWriter, objectToSerialize);
+
+            // The XmlTextWriter is not flushed before ToArray, so the captured bytes come only
+            // from what the writer has already pushed to the stream.
+            result = UTF8ByteArrayToString(((MemoryStream)xmlWriter.BaseStream).ToArray());
+
+            if (!string.IsNullOrEmpty(path))
+            {
+                // True means append, not overwrite.
+                using (StreamWriter myWriter = new StreamWriter(path, true, System.Text.Encoding.UTF8))
+                {
+                    myWriter.WriteLine(result);
+                    myWriter.Close();
+                }
+            }
+        }
+        /// <summary>
+        /// Instance overload. Only this one takes the utf8 switch; the other SaveToString overloads
+        /// are static.
+        /// </summary>
+        public void SaveToString(T objectToSerialize, out string DataStringOfSerializeObject, bool utf8)
+        {
+            DataStringOfSerializeObject = null;
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            if (utf8)
+            {
+                var ms = new MemoryStream();
+
+                XmlTextWriter writer = new XmlTextWriter(ms, System.Text.Encoding.UTF8);
+                myXmlCulture.Serialize(writer, objectToSerialize);
+                // The cast holds because the writer was built on the MemoryStream ms just above.
+                var streamobj = (MemoryStream)writer.BaseStream;
+
+                DataStringOfSerializeObject = UTF8ByteArrayToString(streamobj.ToArray());
+            }
+            else
+            {
+                // Resolves to the static two-argument overload, which goes through a StringWriter.
+                // The XML declaration there names UTF-16.
+                SaveToString(objectToSerialize, out DataStringOfSerializeObject);
+            }
+        }
+
+        public static void SaveToString(T objectToSerialize, out string DataStringOfSerializeObject)
+        {
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            StringBuilder myStringBuilder = new StringBuilder();
+            TextWriter myWriter = new StringWriter(myStringBuilder);
+            myXmlCulture.Serialize(myWriter, objectToSerialize);
+            myWriter.Close();
+            DataStringOfSerializeObject = myStringBuilder.ToString();
+        }
+
+        /// <summary>
+        /// Decodes the XmlSerializer byte output with the given encoding, or ASCII when encoding is
+        /// null. Under ASCII every non-ASCII character, and the encoding's byte-order mark if it
+        /// wrote one, decodes to '?'.
+        /// </summary>
+        public static string SaveToString(T objectToSerialize, System.Text.Encoding encoding)
+        {
+            byte[] bytes = SaveToByteArray(objectToSerialize);
+            if (encoding == null)
+                encoding = Encoding.ASCII;
+            return encoding.GetString(bytes);
+        }
+
+        public static string SaveToString(T objectToSerialize)
+        {
+            // Passes null, so the ASCII path above applies.
+            return SaveToString(objectToSerialize, null);
+        }
+
+        /// <summary>
+        /// Writes at the stream's current position and leaves the stream open; the caller owns it.
+        /// </summary>
+        public static void SaveToStream(T objectToSerialize, ref Stream DataStreamOfSerializeObject)
+        {
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            myXmlCulture.Serialize(DataStreamOfSerializeObject, objectToSerialize);
+        }
+
+        public static MemoryStream SaveToMemoryStream(T objectToSerialize)
+        {
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            MemoryStream DataStreamOfSerializeObject = new MemoryStream();
+            myXmlCulture.Serialize(DataStreamOfSerializeObject, objectToSerialize);
+            // Returned with Position at the end of the data. Reset it before reading, as
+            // SaveToByteArray and ReadFromStream do.
+            return DataStreamOfSerializeObject;
+        }
+
+        public static byte[] SaveToByteArray(T objectToSerialize)
+        {
+            MemoryStream DataStreamOfSerializeObject =
+                 SaveToMemoryStream(objectToSerialize);
+
+            // Rewinds so Read starts at the first serialized byte rather than at the end.
+            DataStreamOfSerializeObject.Position = 0;
+            byte[] DataOfSerializeObject = new byte[DataStreamOfSerializeObject.Length];
+
+            // A single Read is enough here because a MemoryStream returns all requested bytes that
+            // are present.
+            DataStreamOfSerializeObject.Read(DataOfSerializeObject, 0,
+                 DataOfSerializeObject.Length);
+            DataStreamOfSerializeObject.Close();
+            return DataOfSerializeObject;
+
+        }
+
+        private static string UTF8ByteArrayToString(Byte[] characters)
+        {
+
+            UTF8Encoding encoding = new UTF8Encoding();
+            String constructedString = encoding.GetString(characters);
+            return (constructedString);
+        }
+        private static Byte[] StringToUTF8ByteArray(String pXmlString)
+        {
+            UTF8Encoding encoding = new UTF8Encoding();
+            Byte[] byteArray = encoding.GetBytes(pXmlString);
+            return byteArray;
+        }
+
+        /// <summary>
+        /// The result is a Dictionary&lt;string, object&gt;, object[] or primitive, depending on
+        /// the JSON, accessed through dynamic.
+        /// </summary>
+        public static dynamic ReadDynamicFromJsonString(string DataStringOfSerializeObject)
+        {
+            JavaScriptSerializer Jss = new JavaScriptSerializer();
+            Jss.MaxJsonLength = int.MaxValue;
+            dynamic ObjectDeserialize = Jss.Deserialize<Object>(DataStringOfSerializeObject);
+            return ObjectDeserialize;
+        }
+        /// <summary>
+        /// Keeps the default MaxJsonLength, so large inputs fail here while ReadJSonFromFile
+        /// accepts them.
+        /// </summary>
+        public static T ReadFromJsonString(string DataStringOfSerializeObject)
+        {
+
+            JavaScriptSerializer Jss = new JavaScriptSerializer();
+            T Obj = Jss.Deserialize<T>(DataStringOfSerializeObject);
+            return Obj;
+        }
+
+        public static T ReadJSonFromFile(string fileName)
+        {
+            JavaScriptSerializer Jss = new JavaScriptSerializer();
+            Jss.MaxJsonLength = int.MaxValue;
+            using (var tr = new StreamReader(fileName, System.Text.Encoding.UTF8))
+            {
+                string Str;
+                Str = tr.ReadToEnd();
+                return Jss.Deserialize<T>(Str);
+            }
+        }
+        public static dynamic ReadJSonFromFile2(string fileName)
+        {
+            JavaScriptSerializer Jss = new JavaScriptSerializer();
+
+            using (var tr = new StreamReader(fileName, System.Text.Encoding.UTF8))
+            {
+                string Str = tr.ReadToEnd();
+                return Jss.Deserialize<Object>(Str);
+            }
+        }
+
+        /// <summary>
+        /// The file is closed in finally even when deserialization throws.
+        /// </summary>
+        public static void ReadFromFile(ref T objectToDeserialize, string XMLFileName)
+        {
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            TextReader myWriter = new StreamReader(XMLFileName);
+            try
+            {
+                objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+            }
+            finally
+            {
+                myWriter.Close();
+            }
+        }
+
+        /// <summary>
+        /// Tries a plain StreamReader first. On any failure it retries with
+        /// ReadComplexObjectFromFile, and rethrows that second exception if the retry also fails.
+        /// </summary>
+        public static T ReadFromFile(string XMLFileName)
+        {
+            TextReader myWriter = null;
+            try
+{
+    XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+    myWriter = new StreamReader(XMLFileName);
+    T objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+    return objectToDeserialize;
+}
+            catch
+            {
+                try
+                {
+                    return ReadComplexObjectFromFile(XMLFileName);
+                }
+                catch
+                {
+                    throw;
+                }
+            }
+            finally
+            {
+                if (myWriter != null)
+                    myWriter.Close();
+            }
+        }
+
+        /// <summary>
+        /// Reads the file as text, re-encodes it as UTF-8 bytes and deserializes from those bytes.
+        /// </summary>
+        public static T ReadComplexObjectFromFile(string XMLFileName)
+        {
+            string xmlString = null;
+
+            using (FileStream SourceStream = File.OpenRead(XMLFileName))
+            {
+                using (StreamReader reader = new StreamReader(SourceStream))
+                {
+                    xmlString = reader.ReadToEnd();
+                }
+            }
+            {
+                XmlSerializer xmserializer = new XmlSerializer(typeof(T));
+                {
+                    MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xmlString));
+                    XmlTextWriter xmlWriter = new XmlTextWriter(ms, Encoding.UTF8);
+
+                    // Deserializes from ms directly; the XmlTextWriter above plays no part in
+                    // reading.
+                    return (T)xmserializer.Deserialize(ms);
+
+                }
+            }
+        }
+
+
+        public static void ReadFromString(ref T objectToDeserialize, string DataStringOfSerializeObject)
+        {
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            TextReader myWriter = new StringReader(DataStringOfSerializeObject);
+            try
+            {
+                objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+            }
+            finally
+            {
+                if (myWriter != null)
+                    myWriter.Close();
+            }
+
+            // Reached only on success, closing the reader a second time; StringReader allows
+            // repeated Close.
+            myWriter.Close();
+        }
+
+        public static T ReadFromString(string DataStringOfSerializeObject)
+        {
+            T objectToDeserialize = default(T);
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            TextReader myWriter = new StringReader(DataStringOfSerializeObject);
+            try
+            {
+                objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+            }
+            finally
+            {
+                myWriter.Close();
+            }
+
+            return objectToDeserialize;
+        }
+
+        public static T ReadFromStream(Stream DataStreamOfSerializeObject)
+        {
+            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            // Rewinds first, so the stream must be seekable, and reading starts at 0 whatever the
+            // caller's position.
+            DataStreamOfSerializeObject.Position = 0;
+            T objectToDeserialize = (T)myXmlCulture.Deserialize(DataStreamOfSerializeObject);
+            return objectToDeserialize;
+        }
+
+        public static T ReadFromByteArray(byte[] DataOfSerializeObject)
+        {
+            MemoryStream DataStreamOfSerializeObject = new MemoryStream(DataOfSerializeObject);
+            return ReadFromStream(DataStreamOfSerializeObject);
+        }
+
+     
+    }
+}
