@@ -128,11 +128,11 @@ namespace HelperCommon
 
 
        /// <summary>
-       /// Ignores ntpServer and returns the local clock.
+       /// Asks the named NTP server, on NTP's port 123, for its time through the query below.
        /// </summary>
        public static DateTime GetNetworkTime(string ntpServer)
        {
-           return DateTime.Now;
+           return GetNetworkTime(new IPEndPoint(Dns.GetHostAddresses(ntpServer).First(a => a.AddressFamily == AddressFamily.InterNetwork), 123));
        }
         /// <summary>
         /// Appends the customer's non-blank distribution addresses to the caller's list;

@@ -43,7 +43,7 @@ namespace HelperCommon
         public static void SaveToFile(T objectToSerialize, string XMLFileName, bool ComplexObjectUnicodeSupport)
         {
             // False writes through a StreamWriter with its default UTF-8 encoding and overwrites
-            // the file. True goes through SaveComplexObjectToFile, which appends instead.
+            // the file. True goes through SaveComplexObjectToFile, which overwrites it too.
             if (!ComplexObjectUnicodeSupport)
             {
                 XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
@@ -59,9 +59,8 @@ namespace HelperCommon
         }
 
         /// <summary>
-        /// Serializes to UTF-8 bytes in memory, then appends the XML as one line to the file.
-        /// Repeated calls leave several XML documents in one file, and ReadFromFile cannot parse
-        /// such a file. A null or empty path serializes but writes nothing.
+        /// Serializes to UTF-8 bytes in memory, then writes the XML as one line to the file,
+        /// overwriting it. A null or empty path serializes but writes nothing.
         /// </summary>
         public static void SaveComplexObjectToFile(T objectToSerialize, string path)
         {
@@ -78,8 +77,8 @@ namespace HelperCommon
 
             if (!string.IsNullOrEmpty(path))
             {
-                // True means append, not overwrite.
-                using (StreamWriter myWriter = new StreamWriter(path, true, System.Text.Encoding.UTF8))
+                // False overwrites any existing file.
+                using (StreamWriter myWriter = new StreamWriter(path, false, System.Text.Encoding.UTF8))
                 {
                     myWriter.WriteLine(result);
                     myWriter.Close();
