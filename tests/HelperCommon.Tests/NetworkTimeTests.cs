@@ -17,8 +17,9 @@ namespace HelperCommon.Tests
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string conf = Path.Combine(dir, "chrony.conf");
+            string pidfile = Path.Combine(dir, "chronyd.pid");
             File.WriteAllLines(conf, new[] { "local stratum 8", "allow 127.0.0.1", "bindaddress 127.0.0.1", "port 123", "cmdport 0",
-                "pidfile " + Path.Combine(dir, "chronyd.pid"), "driftfile " + Path.Combine(dir, "drift") });
+                "pidfile " + pidfile, "driftfile " + Path.Combine(dir, "drift") });
             Process chronyd = Servers.Start("faketime", "'2001-02-03 04:05:06' chronyd -f " + conf + " -x -d -u root");
             try
             {
@@ -43,6 +44,10 @@ namespace HelperCommon.Tests
             }
             finally
             {
+                // faketime runs chronyd as its child, so chronyd is ended through its pidfile.
+                if (File.Exists(pidfile))
+                    Process.GetProcessById(int.Parse(File.ReadAllText(pidfile).Trim())).Kill();
+                chronyd.WaitForExit(5000);
                 Servers.Stop(chronyd);
             }
         }
