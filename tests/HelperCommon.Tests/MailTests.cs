@@ -69,7 +69,7 @@ namespace HelperCommon.Tests
         }
 
         [Fact]
-        public void SendEmailWithNoAddressSendsNothingAndStillSucceeds()
+        public void SendEmailSucceedsWithOnlyBlankAddressesAndThrowsOnAMalformedOne()
         {
             Assert.True(Common.SendEmail(new List<string> { " " }, "s", "b", "crm@company.example", "secret", "CRM", smtp.Port, "127.0.0.1", false));
             Assert.Throws<FormatException>(() => Common.SendEmail(new List<string> { "not an address" }, "s", "b", "crm@company.example", "secret", "CRM", smtp.Port, "127.0.0.1", false));

@@ -84,7 +84,7 @@ namespace HelperCommon.Tests
         }
 
         [Fact]
-        public void ReadsWithoutRowsAreFalseOrNull()
+        public void EmptyReadsGiveFalseOrNullAndAFailedScalarZero()
         {
             Assert.False(sql.LoadFromSql("sp_get_customer_distrubtion_emails", Customer(2)));
             Assert.Null(sql.LoadFromSqlScalar("sp_get_customer_distrubtion_emails", Customer(2)));
