@@ -204,12 +204,9 @@ CREATE TABLE VipContacts (Name TEXT, Phone TEXT, CustomerID INT, DepartmentID IN
                 if (table.ColumnCount != columns.Length)
                     throw new InvalidOperationException(string.Format("Trying to pass a table-valued parameter with {0} column(s) where the corresponding user-defined table type requires {1} column(s).", table.ColumnCount, columns.Length));
                 long affected = 0;
+                List<KeyValuePair<string, object>> scalars = parameters.Where(p => p.Value != table).ToList();
                 foreach (object[] row in table.Rows)
-                {
-                    List<KeyValuePair<string, object>> values = parameters.Where(p => !(p.Value is TableValue)).ToList();
-                    values.AddRange(columns.Select((c, i) => new KeyValuePair<string, object>("@" + c, row[i])));
-                    affected += Execute(null, sql, values);
-                }
+                    affected += Execute(null, sql, scalars.Concat(columns.Select((c, i) => new KeyValuePair<string, object>("@" + c, row[i]))).ToList());
                 Done(w, 0x10, affected);
             }
             catch (Exception ex)
