@@ -186,10 +186,10 @@ namespace HelperCommon
         /// </summary>
         public static bool SendEmail(List<string> emailAddresses, string subject, string body, string emailUser, string emailPassword, string emailDescription, int? verificationCodeSMTPPort, string verificationCodeSMTPHost, bool? verificationCodeEnableSsl)
         {
+            MailMessage mail = null;
+            SmtpClient SmtpServer = null;
             try
             {
-                MailMessage mail;
-                SmtpClient SmtpServer;
                 mail = new MailMessage();
                 SmtpServer = new SmtpClient();
                 mail.From = new MailAddress(emailUser, emailDescription);
@@ -231,6 +231,12 @@ namespace HelperCommon
                 // Rethrowing with throw ex resets the stack trace to this line.
                 throw ex;
             }
+            finally
+            {
+                // Disposing the client ends its SMTP connection; the message releases its streams.
+                if (SmtpServer != null) SmtpServer.Dispose();
+                if (mail != null) mail.Dispose();
+            }
         }
 
         /// <summary>
@@ -239,10 +245,10 @@ namespace HelperCommon
         /// </summary>
         public static bool SendEmail(List<string> emailAddresses, string subject, string body, string emailUser, string emailPassword, string emailDescription, string emailAddress, int? verificationCodeSMTPPort, string verificationCodeSMTPHost, bool? verificationCodeEnableSsl)
         {
+            MailMessage mail = null;
+            SmtpClient SmtpServer = null;
             try
             {
-                MailMessage mail;
-                SmtpClient SmtpServer;
                 mail = new MailMessage();
                 SmtpServer = new SmtpClient();
                 mail.From = new MailAddress(emailAddress, emailDescription);
@@ -277,6 +283,12 @@ namespace HelperCommon
             catch (Exception ex)
             {
                 throw ex;
+            }
+            finally
+            {
+                // Disposing the client ends its SMTP connection; the message releases its streams.
+                if (SmtpServer != null) SmtpServer.Dispose();
+                if (mail != null) mail.Dispose();
             }
         }
 

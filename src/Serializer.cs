@@ -47,9 +47,11 @@ namespace HelperCommon
             if (!ComplexObjectUnicodeSupport)
             {
                 XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
-                TextWriter myWriter = new StreamWriter(XMLFileName);
-                myXmlCulture.Serialize(myWriter, objectToSerialize);
-                myWriter.Close();
+                using (TextWriter myWriter = new StreamWriter(XMLFileName))
+                {
+                    myXmlCulture.Serialize(myWriter, objectToSerialize);
+                    myWriter.Close();
+                }
             }
             else
             {
@@ -68,7 +70,8 @@ namespace HelperCommon
             MemoryStream ms = new MemoryStream();
 
             XmlSerializer xmserializer = new XmlSerializer(typeof(T));
-            XmlTextWriter xmlWriter = new XmlTextWriter(ms, Encoding.UTF8);
+            // UTF-8 without a byte-order mark, which would otherwise be decoded into the text.
+            XmlTextWriter xmlWriter = new XmlTextWriter(ms, new UTF8Encoding(false));
             xmserializer.Serialize(xmlWriter, objectToSerialize);
 
             // The XmlTextWriter is not flushed before ToArray, so the captured bytes come only
@@ -97,7 +100,7 @@ namespace HelperCommon
             {
                 var ms = new MemoryStream();
 
-                XmlTextWriter writer = new XmlTextWriter(ms, System.Text.Encoding.UTF8);
+                XmlTextWriter writer = new XmlTextWriter(ms, new UTF8Encoding(false));
                 myXmlCulture.Serialize(writer, objectToSerialize);
                 // The cast holds because the writer was built on the MemoryStream ms just above.
                 var streamobj = (MemoryStream)writer.BaseStream;
@@ -123,21 +126,20 @@ namespace HelperCommon
         }
 
         /// <summary>
-        /// Decodes the XmlSerializer byte output with the given encoding, or ASCII when encoding is
-        /// null. Under ASCII every non-ASCII character, and the encoding's byte-order mark if it
-        /// wrote one, decodes to '?'.
+        /// Decodes the XmlSerializer byte output, which is UTF-8, with the given encoding, or UTF-8
+        /// when encoding is null.
         /// </summary>
         public static string SaveToString(T objectToSerialize, System.Text.Encoding encoding)
         {
             byte[] bytes = SaveToByteArray(objectToSerialize);
             if (encoding == null)
-                encoding = Encoding.ASCII;
+                encoding = Encoding.UTF8;
             return encoding.GetString(bytes);
         }
 
         public static string SaveToString(T objectToSerialize)
         {
-            // Passes null, so the ASCII path above applies.
+            // Passes null, so the UTF-8 default above applies.
             return SaveToString(objectToSerialize, null);
         }
 

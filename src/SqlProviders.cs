@@ -70,9 +70,13 @@ namespace HelperCommon
                 adapter.SelectCommand = cmd;
                 // The timeout is in seconds, so 6000 allows 100 minutes.
                 cmd.CommandTimeout  = 6000 ;
-                cmd.Connection.Open();
-                adapter.Fill(data);
-                cmd.Connection.Close();
+                // Disposing returns the connection to the pool even when Fill throws.
+                using (cmd.Connection)
+                {
+                    cmd.Connection.Open();
+                    adapter.Fill(data);
+                    cmd.Connection.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -117,9 +121,9 @@ namespace HelperCommon
                 string sp
             , ListDictionary Parameters)
         {
-            // Starts at boxed 0, so a failed call returns 0, while a query with no rows returns
-            // null from ExecuteScalar.
-            object result = 0;
+            // Starts at null, so a failed call, logged below, returns null as a query with no rows
+            // does.
+            object result = null;
 
             try
             {
@@ -144,13 +148,18 @@ namespace HelperCommon
                 }
                 cmd.Connection = new SqlConnection();
                 cmd.Connection.ConnectionString = RawConnectionString;
-                cmd.Connection.Open();
-                result = cmd.ExecuteScalar();
-                cmd.Connection.Close();
+                using (cmd.Connection)
+                {
+                    cmd.Connection.Open();
+                    result = cmd.ExecuteScalar();
+                    cmd.Connection.Close();
+                }
             }
-            catch 
+            catch (Exception ex)
             {              
-               
+                ListDictionary lstLogs = new ListDictionary();
+                lstLogs.Add("@mess_desc", "SqlProviders;LoadFromSqlScalar;sp=" + sp + ";ex.Message=" + ex.Message);
+                LoadFromSql("sp_set_logs", lstLogs);
             }
             return result;
         }
@@ -272,9 +281,12 @@ namespace HelperCommon
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Connection = new SqlConnection();
                 cmd.Connection.ConnectionString = RawConnectionString;
-                cmd.Connection.Open();
-                cmd.ExecuteNonQuery();
-                cmd.Connection.Close();
+                using (cmd.Connection)
+                {
+                    cmd.Connection.Open();
+                    cmd.ExecuteNonQuery();
+                    cmd.Connection.Close();
+                }
                 // Returns true on success; every failure is thrown, so false is never returned.
                 return true;
             }

@@ -65,6 +65,9 @@ namespace HelperCommon.Tests
 
             AssertSame(Serializer<Contact>.ReadFromFile(file));
             AssertSame(Serializer<Contact>.ReadComplexObjectFromFile(file));
+            Contact read = null;
+            Serializer<Contact>.ReadFromFile(ref read, file);
+            AssertSame(read);
         }
 
         [Fact]
@@ -77,7 +80,7 @@ namespace HelperCommon.Tests
 
             new Serializer<Contact>().SaveToString(dana, out text, true);
             Contact read = null;
-            Serializer<Contact>.ReadFromString(ref read, text.TrimStart('\uFEFF'));
+            Serializer<Contact>.ReadFromString(ref read, text);
             AssertSame(read);
 
             Stream stream = new MemoryStream();
@@ -88,10 +91,9 @@ namespace HelperCommon.Tests
         }
 
         [Fact]
-        public void XmlStringIsAsciiUnlessAnEncodingIsGiven()
+        public void XmlStringWithNoEncodingGivenReadsBack()
         {
-            Assert.Contains("<Name>?????? ??????</Name>", Serializer<Contact>.SaveToString(dana));
-            Assert.Contains("<Name>דנה לוי</Name>", Serializer<Contact>.SaveToString(dana, System.Text.Encoding.UTF8));
+            AssertSame(Serializer<Contact>.ReadFromString(Serializer<Contact>.SaveToString(dana)));
         }
     }
 }

@@ -63,6 +63,13 @@ namespace HelperCommon.Tests
             return parameters;
         }
 
+        // A pool of one connection of its own: after a call that leaves its connection open, the
+        // next call waits out the Connect Timeout and fails.
+        SqlProviders OneConnection()
+        {
+            return new SqlProviders { RawConnectionString = server.ConnectionString + ";Max Pool Size=1;Connect Timeout=2;Application Name=" + Guid.NewGuid() };
+        }
+
         void AddAddress(int customerID, string email)
         {
             server.Query("INSERT INTO CustomerDistributionEmails VALUES (@p0, @p1)", customerID, email);
@@ -84,22 +91,23 @@ namespace HelperCommon.Tests
         }
 
         [Fact]
-        public void EmptyReadsGiveFalseOrNullAndAFailedScalarZero()
+        public void EmptyReadsGiveFalseOrNull()
         {
             Assert.False(sql.LoadFromSql("sp_get_customer_distrubtion_emails", Customer(2)));
             Assert.Null(sql.LoadFromSqlScalar("sp_get_customer_distrubtion_emails", Customer(2)));
-            Assert.Equal(0, sql.LoadFromSqlScalar("sp_no_such_procedure", null));
         }
 
         [Fact]
-        public void AFailedCallIsLoggedAndReturnsAnEmptyTable()
+        public void FailedCallsAreLoggedReturnEmptyResultsAndFreeTheirConnection()
         {
+            SqlProviders sql = OneConnection();
             DataTable table = sql.LoadFromSqlDataTable("sp_no_such_reader", Customer(3));
+            Assert.Null(sql.LoadFromSqlScalar("sp_no_such_scalar", Customer(3)));
 
             Assert.Empty(table.Rows);
             Assert.Empty(table.Columns);
-            DataTable logs = server.Query("SELECT mess_desc FROM Logs WHERE mess_desc LIKE @p0", "%sp=sp_no_such_reader;%");
-            Assert.StartsWith("SqlProviders;LoadFromSqlDataSet;sp=sp_no_such_reader;ex.Message=", (string)((DataRow)Assert.Single(logs.Rows))[0]);
+            foreach (string method in new[] { "LoadFromSqlDataSet;sp=sp_no_such_reader;", "LoadFromSqlScalar;sp=sp_no_such_scalar;" })
+                Assert.Single(server.Query("SELECT mess_desc FROM Logs WHERE mess_desc LIKE @p0", "SqlProviders;" + method + "ex.Message=%").Rows);
         }
 
         [Fact]
@@ -137,8 +145,10 @@ namespace HelperCommon.Tests
             contacts.Columns.Add("Name", typeof(string));
             contacts.Rows.Add("דנה");
 
+            SqlProviders sql = OneConnection();
             Assert.Throws<SqlException>(() => sql.AddVipContacts(contacts, 6, 9));
             Assert.Empty(server.Query("SELECT Name FROM VipContacts WHERE CustomerID = @p0", 6).Rows);
+            Assert.Single(sql.LoadFromSqlDataSet("sp_get_customer_distrubtion_emails", Customer(6)).Tables);
         }
 
         [Fact]
