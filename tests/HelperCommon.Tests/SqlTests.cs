@@ -107,7 +107,7 @@ namespace HelperCommon.Tests
             Assert.Empty(table.Rows);
             Assert.Empty(table.Columns);
             foreach (string method in new[] { "LoadFromSqlDataSet;sp=sp_no_such_reader;", "LoadFromSqlScalar;sp=sp_no_such_scalar;" })
-                Assert.Single(server.Query("SELECT mess_desc FROM Logs WHERE mess_desc LIKE @p0", "SqlProviders;" + method + "ex.Message=%").Rows);
+                Assert.Single(server.Query("SELECT mess_desc FROM Logs WHERE instr(mess_desc, @p0) = 1", "SqlProviders;" + method + "ex.Message=").Rows);
         }
 
         [Fact]
