@@ -46,10 +46,10 @@ namespace HelperCommon
             // the file. True goes through SaveComplexObjectToFile, which overwrites it too.
             if (!ComplexObjectUnicodeSupport)
             {
-                XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+                XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
                 using (TextWriter myWriter = new StreamWriter(XMLFileName))
                 {
-                    myXmlCulture.Serialize(myWriter, objectToSerialize);
+                    myXmlSerializer.Serialize(myWriter, objectToSerialize);
                     myWriter.Close();
                 }
             }
@@ -69,10 +69,10 @@ namespace HelperCommon
             string result = null;
             MemoryStream ms = new MemoryStream();
 
-            XmlSerializer xmserializer = new XmlSerializer(typeof(T));
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
             // UTF-8 without a byte-order mark, which would otherwise be decoded into the text.
             XmlTextWriter xmlWriter = new XmlTextWriter(ms, new UTF8Encoding(false));
-            xmserializer.Serialize(xmlWriter, objectToSerialize);
+            myXmlSerializer.Serialize(xmlWriter, objectToSerialize);
 
             // The XmlTextWriter is not flushed before ToArray, so the captured bytes come only
             // from what the writer has already pushed to the stream.
@@ -95,13 +95,13 @@ namespace HelperCommon
         public void SaveToString(T objectToSerialize, out string DataStringOfSerializeObject, bool utf8)
         {
             DataStringOfSerializeObject = null;
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
             if (utf8)
             {
                 var ms = new MemoryStream();
 
                 XmlTextWriter writer = new XmlTextWriter(ms, new UTF8Encoding(false));
-                myXmlCulture.Serialize(writer, objectToSerialize);
+                myXmlSerializer.Serialize(writer, objectToSerialize);
                 // The cast holds because the writer was built on the MemoryStream ms just above.
                 var streamobj = (MemoryStream)writer.BaseStream;
 
@@ -117,10 +117,10 @@ namespace HelperCommon
 
         public static void SaveToString(T objectToSerialize, out string DataStringOfSerializeObject)
         {
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
             StringBuilder myStringBuilder = new StringBuilder();
             TextWriter myWriter = new StringWriter(myStringBuilder);
-            myXmlCulture.Serialize(myWriter, objectToSerialize);
+            myXmlSerializer.Serialize(myWriter, objectToSerialize);
             myWriter.Close();
             DataStringOfSerializeObject = myStringBuilder.ToString();
         }
@@ -148,15 +148,15 @@ namespace HelperCommon
         /// </summary>
         public static void SaveToStream(T objectToSerialize, ref Stream DataStreamOfSerializeObject)
         {
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
-            myXmlCulture.Serialize(DataStreamOfSerializeObject, objectToSerialize);
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
+            myXmlSerializer.Serialize(DataStreamOfSerializeObject, objectToSerialize);
         }
 
         public static MemoryStream SaveToMemoryStream(T objectToSerialize)
         {
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
             MemoryStream DataStreamOfSerializeObject = new MemoryStream();
-            myXmlCulture.Serialize(DataStreamOfSerializeObject, objectToSerialize);
+            myXmlSerializer.Serialize(DataStreamOfSerializeObject, objectToSerialize);
             // Returned with Position at the end of the data. Reset it before reading, as
             // SaveToByteArray and ReadFromStream do.
             return DataStreamOfSerializeObject;
@@ -244,15 +244,15 @@ namespace HelperCommon
         /// </summary>
         public static void ReadFromFile(ref T objectToDeserialize, string XMLFileName)
         {
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
-            TextReader myWriter = new StreamReader(XMLFileName);
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
+            TextReader myReader = new StreamReader(XMLFileName);
             try
             {
-                objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+                objectToDeserialize = (T)myXmlSerializer.Deserialize(myReader);
             }
             finally
             {
-                myWriter.Close();
+                myReader.Close();
             }
         }
 
@@ -262,12 +262,12 @@ namespace HelperCommon
         /// </summary>
         public static T ReadFromFile(string XMLFileName)
         {
-            TextReader myWriter = null;
+            TextReader myReader = null;
             try
 {
-    XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
-    myWriter = new StreamReader(XMLFileName);
-    T objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+    XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
+    myReader = new StreamReader(XMLFileName);
+    T objectToDeserialize = (T)myXmlSerializer.Deserialize(myReader);
     return objectToDeserialize;
 }
             catch
@@ -283,8 +283,8 @@ namespace HelperCommon
             }
             finally
             {
-                if (myWriter != null)
-                    myWriter.Close();
+                if (myReader != null)
+                    myReader.Close();
             }
         }
 
@@ -303,14 +303,14 @@ namespace HelperCommon
                 }
             }
             {
-                XmlSerializer xmserializer = new XmlSerializer(typeof(T));
+                XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
                 {
                     MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xmlString));
                     XmlTextWriter xmlWriter = new XmlTextWriter(ms, Encoding.UTF8);
 
                     // Deserializes from ms directly; the XmlTextWriter above plays no part in
                     // reading.
-                    return (T)xmserializer.Deserialize(ms);
+                    return (T)myXmlSerializer.Deserialize(ms);
 
                 }
             }
@@ -319,35 +319,35 @@ namespace HelperCommon
 
         public static void ReadFromString(ref T objectToDeserialize, string DataStringOfSerializeObject)
         {
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
-            TextReader myWriter = new StringReader(DataStringOfSerializeObject);
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
+            TextReader myReader = new StringReader(DataStringOfSerializeObject);
             try
             {
-                objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+                objectToDeserialize = (T)myXmlSerializer.Deserialize(myReader);
             }
             finally
             {
-                if (myWriter != null)
-                    myWriter.Close();
+                if (myReader != null)
+                    myReader.Close();
             }
 
             // Reached only on success, closing the reader a second time; StringReader allows
             // repeated Close.
-            myWriter.Close();
+            myReader.Close();
         }
 
         public static T ReadFromString(string DataStringOfSerializeObject)
         {
             T objectToDeserialize = default(T);
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
-            TextReader myWriter = new StringReader(DataStringOfSerializeObject);
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
+            TextReader myReader = new StringReader(DataStringOfSerializeObject);
             try
             {
-                objectToDeserialize = (T)myXmlCulture.Deserialize(myWriter);
+                objectToDeserialize = (T)myXmlSerializer.Deserialize(myReader);
             }
             finally
             {
-                myWriter.Close();
+                myReader.Close();
             }
 
             return objectToDeserialize;
@@ -355,11 +355,11 @@ namespace HelperCommon
 
         public static T ReadFromStream(Stream DataStreamOfSerializeObject)
         {
-            XmlSerializer myXmlCulture = new XmlSerializer(typeof(T));
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
             // Rewinds first, so the stream must be seekable, and reading starts at 0 whatever the
             // caller's position.
             DataStreamOfSerializeObject.Position = 0;
-            T objectToDeserialize = (T)myXmlCulture.Deserialize(DataStreamOfSerializeObject);
+            T objectToDeserialize = (T)myXmlSerializer.Deserialize(DataStreamOfSerializeObject);
             return objectToDeserialize;
         }
 
