@@ -24,8 +24,7 @@ namespace HelperCommon
         {
            
             JavaScriptSerializer Jss = new JavaScriptSerializer();
-            string Str = Jss.Serialize(input);
-            return Str;
+            return Jss.Serialize(input);
         }
         public static void SaveToJSonFile(T objectToSerialize, string fileName)
         {
@@ -66,7 +65,6 @@ namespace HelperCommon
         /// </summary>
         public static void SaveComplexObjectToFile(T objectToSerialize, string path)
         {
-            string result = null;
             MemoryStream ms = new MemoryStream();
 
             XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
@@ -76,7 +74,7 @@ namespace HelperCommon
 
             // The XmlTextWriter is not flushed before ToArray, so the captured bytes come only
             // from what the writer has already pushed to the stream.
-            result = UTF8ByteArrayToString(((MemoryStream)xmlWriter.BaseStream).ToArray());
+            string result = UTF8ByteArrayToString(ms.ToArray());
 
             if (!string.IsNullOrEmpty(path))
             {
@@ -102,10 +100,8 @@ namespace HelperCommon
 
                 XmlTextWriter writer = new XmlTextWriter(ms, new UTF8Encoding(false));
                 myXmlSerializer.Serialize(writer, objectToSerialize);
-                // The cast holds because the writer was built on the MemoryStream ms just above.
-                var streamobj = (MemoryStream)writer.BaseStream;
 
-                DataStringOfSerializeObject = UTF8ByteArrayToString(streamobj.ToArray());
+                DataStringOfSerializeObject = UTF8ByteArrayToString(ms.ToArray());
             }
             else
             {
@@ -184,14 +180,12 @@ namespace HelperCommon
         {
 
             UTF8Encoding encoding = new UTF8Encoding();
-            String constructedString = encoding.GetString(characters);
-            return (constructedString);
+            return encoding.GetString(characters);
         }
         private static Byte[] StringToUTF8ByteArray(String pXmlString)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            Byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
 
         /// <summary>
@@ -202,8 +196,7 @@ namespace HelperCommon
         {
             JavaScriptSerializer Jss = new JavaScriptSerializer();
             Jss.MaxJsonLength = int.MaxValue;
-            dynamic ObjectDeserialize = Jss.Deserialize<Object>(DataStringOfSerializeObject);
-            return ObjectDeserialize;
+            return Jss.Deserialize<Object>(DataStringOfSerializeObject);
         }
         /// <summary>
         /// Keeps the default MaxJsonLength, so large inputs fail here while ReadJSonFromFile
@@ -213,8 +206,7 @@ namespace HelperCommon
         {
 
             JavaScriptSerializer Jss = new JavaScriptSerializer();
-            T Obj = Jss.Deserialize<T>(DataStringOfSerializeObject);
-            return Obj;
+            return Jss.Deserialize<T>(DataStringOfSerializeObject);
         }
 
         public static T ReadJSonFromFile(string fileName)
@@ -223,9 +215,7 @@ namespace HelperCommon
             Jss.MaxJsonLength = int.MaxValue;
             using (var tr = new StreamReader(fileName, System.Text.Encoding.UTF8))
             {
-                string Str;
-                Str = tr.ReadToEnd();
-                return Jss.Deserialize<T>(Str);
+                return Jss.Deserialize<T>(tr.ReadToEnd());
             }
         }
         public static dynamic ReadJSonFromFile2(string fileName)
@@ -234,8 +224,7 @@ namespace HelperCommon
 
             using (var tr = new StreamReader(fileName, System.Text.Encoding.UTF8))
             {
-                string Str = tr.ReadToEnd();
-                return Jss.Deserialize<Object>(Str);
+                return Jss.Deserialize<Object>(tr.ReadToEnd());
             }
         }
 
@@ -264,22 +253,14 @@ namespace HelperCommon
         {
             TextReader myReader = null;
             try
-{
-    XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
-    myReader = new StreamReader(XMLFileName);
-    T objectToDeserialize = (T)myXmlSerializer.Deserialize(myReader);
-    return objectToDeserialize;
-}
+            {
+                XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
+                myReader = new StreamReader(XMLFileName);
+                return (T)myXmlSerializer.Deserialize(myReader);
+            }
             catch
             {
-                try
-                {
-                    return ReadComplexObjectFromFile(XMLFileName);
-                }
-                catch
-                {
-                    throw;
-                }
+                return ReadComplexObjectFromFile(XMLFileName);
             }
             finally
             {
@@ -302,18 +283,9 @@ namespace HelperCommon
                     xmlString = reader.ReadToEnd();
                 }
             }
-            {
-                XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
-                {
-                    MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xmlString));
-                    XmlTextWriter xmlWriter = new XmlTextWriter(ms, Encoding.UTF8);
-
-                    // Deserializes from ms directly; the XmlTextWriter above plays no part in
-                    // reading.
-                    return (T)myXmlSerializer.Deserialize(ms);
-
-                }
-            }
+            XmlSerializer myXmlSerializer = new XmlSerializer(typeof(T));
+            MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xmlString));
+            return (T)myXmlSerializer.Deserialize(ms);
         }
 
 
@@ -327,13 +299,8 @@ namespace HelperCommon
             }
             finally
             {
-                if (myReader != null)
-                    myReader.Close();
+                myReader.Close();
             }
-
-            // Reached only on success, closing the reader a second time; StringReader allows
-            // repeated Close.
-            myReader.Close();
         }
 
         public static T ReadFromString(string DataStringOfSerializeObject)
@@ -359,8 +326,7 @@ namespace HelperCommon
             // Rewinds first, so the stream must be seekable, and reading starts at 0 whatever the
             // caller's position.
             DataStreamOfSerializeObject.Position = 0;
-            T objectToDeserialize = (T)myXmlSerializer.Deserialize(DataStreamOfSerializeObject);
-            return objectToDeserialize;
+            return (T)myXmlSerializer.Deserialize(DataStreamOfSerializeObject);
         }
 
         public static T ReadFromByteArray(byte[] DataOfSerializeObject)
