@@ -196,9 +196,9 @@ namespace HelperCommon
 
                 foreach (string item in emailAddresses)
                 {
-                    // IsNullOrWhiteSpace also covers the empty case, so blank and whitespace-only
-                    // entries are skipped, but a malformed address still throws from MailAddress.
-                    if (!string.IsNullOrEmpty(item) && !string.IsNullOrWhiteSpace(item))
+                    // Blank and whitespace-only entries are skipped, but a malformed address still
+                    // throws from MailAddress.
+                    if (!string.IsNullOrWhiteSpace(item))
                     {
                         mail.To.Add(new MailAddress(item));
                     }
@@ -255,7 +255,7 @@ namespace HelperCommon
 
                 foreach (string item in emailAddresses)
                 {
-                    if (!string.IsNullOrEmpty(item) && !string.IsNullOrWhiteSpace(item))
+                    if (!string.IsNullOrWhiteSpace(item))
                     {
                         mail.To.Add(new MailAddress(item));
                     }
@@ -335,9 +335,7 @@ namespace HelperCommon
 
             // NTP time is UTC; the local offset is added to give local time.
             TimeSpan offsetAmount = TimeZone.CurrentTimeZone.GetUtcOffset(dateTime);
-            DateTime networkDateTime = (dateTime + offsetAmount);
-
-            return networkDateTime;
+            return dateTime + offsetAmount;
 
         }
 
@@ -350,8 +348,7 @@ namespace HelperCommon
             string ipAddress = "";
             try
             {
-                IPHostEntry host;
-                host = Dns.GetHostEntry(Dns.GetHostName());
+                IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
                 foreach (IPAddress ip in host.AddressList)
                 {
                     if (ip.AddressFamily == AddressFamily.InterNetwork)
@@ -439,12 +436,6 @@ namespace HelperCommon
                     {
                         excelOleDbConnection.Close();
                         throw excCatch;
-                    }
-                    finally
-                    {
-                        // The using block disposes the connection as well; disposing twice is
-                        // harmless.
-                        if (excelOleDbConnection != null) excelOleDbConnection.Dispose();
                     }
                 }
                 return tbRetValue;
