@@ -187,7 +187,7 @@ namespace HelperCommon
             _Years.Add(new KeyValuePair<string, string>(StartYear.ToString(), StartYear.ToString()));
             for (int i = 1; i <= Count; i++)
             {
-                _Years.Add(new KeyValuePair<string, string>((StartYear + i).ToString(), (StartYear + i).ToString().ToString()));
+                _Years.Add(new KeyValuePair<string, string>((StartYear + i).ToString(), (StartYear + i).ToString()));
             }
             return _Years;
         }

@@ -93,7 +93,7 @@ namespace HelperCommon
                 }
                 catch (Exception e)
                 {
-                    string error = "SqlProviders:LoadFromSqlDataSet();Error cach=" + e.Message.ToString() + ";sp=" + sp + ";";
+                    string error = "SqlProviders:LoadFromSqlDataSet();Error cach=" + e.Message + ";sp=" + sp + ";";
                     // The "BrimeNex-Source" event source must already exist or WriteEntry throws;
                     // the caller then gets an exception.
                     EventLog.WriteEntry(BrimeNexSource, error, EventLogEntryType.Error, 1);
@@ -273,9 +273,9 @@ namespace HelperCommon
                 CustomerID_parameter.Value = CustomerID;
                 cmd.Parameters.Add(CustomerID_parameter);
 
-                SqlParameter deparment_parameter = new SqlParameter("DepartmentID", SqlDbType.Int);
-                deparment_parameter.Value = DepartmentID;
-                cmd.Parameters.Add(deparment_parameter);
+                SqlParameter department_parameter = new SqlParameter("DepartmentID", SqlDbType.Int);
+                department_parameter.Value = DepartmentID;
+                cmd.Parameters.Add(department_parameter);
 
                 cmd.CommandText = "SP_ImportVipContacts";
                 cmd.CommandType = CommandType.StoredProcedure;
