@@ -72,8 +72,7 @@ namespace HelperCommon
             XmlTextWriter xmlWriter = new XmlTextWriter(ms, new UTF8Encoding(false));
             myXmlSerializer.Serialize(xmlWriter, objectToSerialize);
 
-            // The XmlTextWriter is not flushed before ToArray, so the captured bytes come only
-            // from what the writer has already pushed to the stream.
+            // Serialize flushes the XmlTextWriter, so ms already holds the whole document.
             string result = UTF8ByteArrayToString(ms.ToArray());
 
             if (!string.IsNullOrEmpty(path))
